@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Forms;
+
+namespace Calranex.Utility
+{
+    /// <summary>
+    /// Small modal progress window shown while work runs in the background. The worker closes it
+    /// (through Invoke from its own thread), which ends ShowDialog with OK; only the Cancel button
+    /// ends it with Cancel.
+    /// </summary>
+    public partial class FrmSplashScreen : Form
+    {
+        private bool _cancelClicked;
+
+        public FrmSplashScreen()
+        {
+            InitializeComponent();
+            // Made at once, so that a worker finishing before the window shows still finds a handle
+            // to Invoke on.
+            CreateHandle();
+        }
+
+        public string SplashLabelText
+        {
+            get { return labelSplash.Text; }
+            set { labelSplash.Text = value; }
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            // Close() on a modal window would report Cancel.
+            DialogResult = _cancelClicked ? DialogResult.Cancel : DialogResult.OK;
+            _cancelClicked = false;
+            base.OnFormClosing(e);
+        }
+
+        private void buttonCancel_Click(object sender, EventArgs e)
+        {
+            _cancelClicked = true;
+            Close();
+        }
+    }
+}
