@@ -30,8 +30,8 @@ namespace PartitionManager
 
             // The tenant list lives in the settings database, which is opened before the server.
             // OpenDatabase tells the user itself when it fails.
-            if (!SettingsAccessDatabaseFunctions.OpenDatabase(Path.Combine(Application.StartupPath, SettingsDatabaseFileName),
-                                                              Path.Combine(Application.StartupPath, SettingsSchemaFileName)))
+            if (!SettingsAccessDatabaseFunctions.OpenDatabase(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SettingsDatabaseFileName),
+                                                              Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SettingsSchemaFileName)))
             {
                 return;
             }

@@ -26,6 +26,17 @@ namespace Calranex.Utility
             set { labelSplash.Text = value; }
         }
 
+        /// <summary>
+        /// Windows Forms drops the window's handle when a modal showing ends; it is made again at
+        /// once, so that the next worker finds a handle to Invoke on.
+        /// </summary>
+        public new DialogResult ShowDialog(IWin32Window pOwner)
+        {
+            var lResult = base.ShowDialog(pOwner);
+            if (!IsDisposed) { CreateHandle(); }
+            return lResult;
+        }
+
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             // Close() on a modal window would report Cancel.

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Calranex.Utility
 {
     /// <summary>
-    /// The program's log: one text file a day in the Logs folder beside the program. Each line can
+    /// The program's log: one text file a day in the Logs folder of the program's install directory. Each line can
     /// also go to the console and the debugger output, and be shown to the user in a message box.
     /// </summary>
     public static class Logger
@@ -41,7 +41,7 @@ namespace Calranex.Utility
                     {
                         if (_logFile == null)
                         {
-                            string lFolder = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Logs");
+                            string lFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs");
                             Directory.CreateDirectory(lFolder);
                             _logFile = new StreamWriter(Path.Combine(lFolder,
                                 string.Format("{0}_{1:yyyyMMdd}.log", ApplicationName, DateTime.Now)), true) { AutoFlush = true };
