@@ -10,6 +10,7 @@ namespace Calranex.Utility
     /// </summary>
     public partial class FrmSplashScreen : Form
     {
+        private const int WmClose = 0x0010;
         private bool _cancelClicked;
 
         public FrmSplashScreen()
@@ -35,6 +36,14 @@ namespace Calranex.Utility
             var lResult = base.ShowDialog(pOwner);
             if (!IsDisposed) { CreateHandle(); }
             return lResult;
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            // A worker that ends after Cancel closes a window no longer shown; it stays for the
+            // next use.
+            if (m.Msg == WmClose && !Modal) { return; }
+            base.WndProc(ref m);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
