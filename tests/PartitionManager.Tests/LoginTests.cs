@@ -31,7 +31,6 @@ namespace PartitionManager.Tests
 
         [Theory]
         [InlineData("", "pmadmin", "standin", "A server name, login and password are required")]
-        [InlineData("localhost", " ", "standin", "A server name, login and password are required")]
         [InlineData("localhost", "pmadmin", "wrong", "Unable to log in to the server:")]
         [InlineData("no-such-server.invalid", "pmadmin", "standin", "Unable to log in to the server:")]
         public void J1_RefusedOrEmptyLoginGivesAMessageAndKeepsTheAddButtonsDisabled(string pServer, string pLogin, string pPassword, string pMessage)

@@ -6,8 +6,9 @@ using System.Windows.Forms;
 namespace Calranex.Utility
 {
     /// <summary>
-    /// The program's log: one text file a day in the Logs folder of the program's install directory. Each line can
-    /// also go to the console and the debugger output, and be shown to the user in a message box.
+    /// The program's log: one text file a day in the Logs folder of the program's install
+    /// directory. Each line can also go to the console and the debugger output, and be shown to
+    /// the user in a message box.
     /// </summary>
     public static class Logger
     {

@@ -24,7 +24,8 @@ namespace Calranex.Utility
             bool lIsNew = !File.Exists(pDatabaseFileName);
             try
             {
-                OleDbConnection = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + pDatabaseFileName);
+                // A database closed before opens again on the same connection, which its callers hold.
+                OleDbConnection = OleDbConnection ?? new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + pDatabaseFileName);
                 OleDbConnection.Open();
                 if (lIsNew)
                 {

@@ -54,7 +54,8 @@ namespace Calranex.Unity.Connection
             }
             lDatabaseFunctions.PrimaryLocationObjectId = lLocationObjectId;
 
-            if (CxnDbConnection != null) { CxnDbConnection.Dispose(); }
+            // The helper of the server logged in to before goes, and its connection with it.
+            if (DatabaseFunctions != null) { DatabaseFunctions.Dispose(); }
             CxnDbConnection = lConnection;
             DatabaseFunctions = lDatabaseFunctions;
             DatabaseServerName = pServerName;
