@@ -16,6 +16,9 @@ namespace Calranex.Utility
         public FrmSplashScreen()
         {
             InitializeComponent();
+            // CancelButton gives the button DialogResult Cancel, and under Mono that closes the window
+            // before the Click below can mark it as cancelled.
+            buttonCancel.DialogResult = DialogResult.None;
             // Made at once, so that a worker finishing before the window shows still finds a handle
             // to Invoke on.
             CreateHandle();
