@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Calranex.Unity.Connection;
 using Calranex.Utility;
@@ -60,6 +60,10 @@ namespace PartitionManager.Tests
             Assert.True(Helper.StartNewCommand("csp_MediaSwitchCreate", false));
             Helper.AddCommandParam("pDisplayName", IfxType.VarChar, lName);
             Assert.True(Helper.ExecuteProc(out lSwitchObjectId, "pobjectid").Successful);
+            string lMissingColumn;
+            Assert.True(Helper.StartNewCommand("csp_MediaSwitchCreate", false));
+            Helper.AddCommandParam("pDisplayName", IfxType.VarChar, lName);
+            Assert.False(Helper.ExecuteProc(out lMissingColumn, "NoSuchColumn").Successful);
             Assert.Equal(lName, ServerWorld.Value("SELECT DisplayName FROM vw_MediaSwitch WHERE ObjectId=?", lSwitchObjectId));
 
             Assert.True(Helper.StartNewCommand("csp_PartitionDelete"));
@@ -147,9 +151,11 @@ namespace PartitionManager.Tests
                     DataSet lDataSet;
                     Assert.True(Helper.FillDataSetBackground("SELECT COUNT(*) FROM vw_Location WHERE IsPrimary=1", out lDataSet).Successful);
                     Assert.Equal(1L, lDataSet.Tables[0].Rows[0][0]);
+                    Assert.False(Helper.FillDataSetSortedColumnNamesBackground("vw_Location", "x", out lDataSet));
                     Assert.True(Helper.FillDataSetSortedColumnNamesBackground("vw_Location", lTableId, out lDataSet));
                     Assert.Equal("objectid", lDataSet.Tables[0].Columns[0].ColumnName);
                 }
+                TestUi.TakeMessages();
             });
         }
 
@@ -166,19 +172,15 @@ namespace PartitionManager.Tests
                     TestUi.Find<Button>(lSplash, "buttonCancel").PerformClick();
                 };
                 lTimer.Start();
-                var lClock = Stopwatch.StartNew();
-                DataTable lTable;
-                Helper.FillTableBackground("SELECT pg_sleep(2)", out lTable);
-                Assert.True(lClock.Elapsed < TimeSpan.FromSeconds(2));
-                Assert.Empty(lTable.Rows);
-            });
-            // The abandoned fetch ends on its own; the next one works as before.
-            Thread.Sleep(2500);
-            TestUi.Run(() =>
-            {
                 DataTable lTable;
                 Assert.True(Helper.FillTableBackground("SELECT 1 AS One", out lTable).Successful);
-                Assert.Single(lTable.Rows);
+                var lClock = Stopwatch.StartNew();
+                Assert.False(Helper.FillTableBackground("SELECT pg_sleep(2)", out lTable).Successful);
+                Assert.True(lClock.Elapsed < TimeSpan.FromSeconds(2));
+                Assert.Empty(lTable.Rows);
+                // The abandoned fetch ends on its own, leaving the next one its own rows.
+                Assert.True(Helper.FillTableBackground("SELECT 2 AS Two", out lTable).Successful);
+                Assert.Equal(2, lTable.Rows[0][0]);
             });
         }
 
@@ -227,6 +229,12 @@ namespace PartitionManager.Tests
 
             Assert.Equal(lWorld.UserExtension, Helper.GetPrimaryDtmfAccessId(lWorld.UserObjectId));
             Assert.Equal(lWorld.CallHandlerExtension, Helper.GetPrimaryDtmfAccessId(lWorld.CallHandlerObjectId));
+            string lListObjectId;
+            Assert.True(GlobalItems.ServerDatabaseFunctions.AddDistributionList("", lName + " ALTERNATE", lName + "_ALTERNATE", "", out lListObjectId));
+            const string lAddExtension = "INSERT INTO vw_DTMFAccessID (DTMFAccessID, IDIndex, Parent_DistributionListObjectID) VALUES (?, ?, ?)";
+            Helper.ExecuteNonQuery(lAddExtension, "7001", 1, lListObjectId);
+            Helper.ExecuteNonQuery(lAddExtension, "7000", 0, lListObjectId);
+            Assert.Equal("7000", Helper.GetPrimaryDtmfAccessId(lListObjectId));
             Assert.Equal(lWorld.Name.ToLower() + "_user", Helper.GetAliasOfObject(lWorld.UserObjectId));
             Assert.Contains("MailboxDb1", Helper.GetMailstoresList());
         }
@@ -266,6 +274,9 @@ namespace PartitionManager.Tests
             // Extensions are unique only within a partition.
             Assert.False(Helper.ExtensionExists(lWorld.UserExtension, new TestTenant().PartitionObjectId, out lDescription));
             Assert.False(Helper.ExtensionExists("", lPartition, out lDescription));
+            Assert.ThrowsAny<Exception>(() => Helper.ExtensionExists(lWorld.UserExtension, null, out lDescription));
+            DataTable lTable;
+            Assert.True(Task.Run(() => Helper.FillDataTableBlocking("SELECT 1 AS One", out lTable)).Result.Successful);
             Assert.Equal("NO MATCH FOUND", Helper.GetObjectDescription("missing", ConnectionAdoNetDatabaseFunctions.ObjectsTypesWithExtensions.User));
             Assert.Equal("[Unknown Handler Type]", Helper.GetObjectDescription("missing", ConnectionAdoNetDatabaseFunctions.ObjectsTypesWithExtensions.Handler));
         }

@@ -65,8 +65,8 @@ namespace Calranex.Unity.Connection
         {
             if (disposing)
             {
-                _backgroundDataSet.Dispose();
-                _iFxConnection.Dispose();
+                if (_backgroundDataSet != null) { _backgroundDataSet.Dispose(); }
+                if (_iFxConnection != null) { _iFxConnection.Dispose(); }
                 _splashScreen.Dispose();
                 _command.Dispose();
             }
@@ -1078,8 +1078,13 @@ namespace Calranex.Unity.Connection
                     }
                     lDr.Close();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    lRet.Successful = false;
+                    lRet.ErrorDetails = "(error) in CallStoredProc fetching return value from stored procedure: " + ex.Message;
+                    lRet.SQLQuery = GetFullSQLQueryWithParams(pExecuteString, _command);
+                    bool lShow = true; Logger.Log(lRet.ErrorDetails, lShow, lShow, false, false);
+                    if (lDr != null) { lDr.Close(); }
                 }
                 finally
                 {
@@ -1319,9 +1324,9 @@ namespace Calranex.Unity.Connection
                 _command.Connection = _iFxConnection;
 
                 _command.CommandType = CommandType.Text;
-                _command.Parameters.Add("@ParentObjectID", pParentObjectId);
+                for (var i = 0; i < 4; i++) { _command.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = pParentObjectId }); }
 
-                _command.CommandText = "SELECT DTMFAccessID from vw_DTMFAccessID WHERE Parent_ContactObjectID=@ParentObjectID OR Parent_DistributionListObjectID= @ParentObjectID OR Parent_GlobalUserObjectID=@ParentObjectID OR Parent_HandlerObjectID= @ParentObjectID AND IDIndex=0";
+                _command.CommandText = "SELECT DTMFAccessID from vw_DTMFAccessID WHERE (Parent_ContactObjectID=? OR Parent_DistributionListObjectID=? OR Parent_GlobalUserObjectID=? OR Parent_HandlerObjectID=?) AND IDIndex=0";
 
                 try
                 {
@@ -1336,6 +1341,7 @@ namespace Calranex.Unity.Connection
                 {
                     lReturnValue = lDataReader[0].ToString();
                 }
+                if (lDataReader != null) { lDataReader.Close(); }
             }
             catch { }
             finally
@@ -2139,13 +2145,6 @@ namespace Calranex.Unity.Connection
                 }
             }
 
-            if (!Monitor.TryEnter(_lockCommandObject, 10000))
-            {
-                Logger.Log("(error) Could not get lock for database access in FillDataTableBlocking", true, true, false, false);
-                lReturnValue.ErrorDetails = "Timed out waiting for DB lock to free";
-                lReturnValue.Successful = false;
-                return lReturnValue;
-            }
             using (var lcommand = new IfxCommand(pQueryString, _iFxConnection))
             {
                 foreach (var lParam in pParams)
@@ -2165,6 +2164,14 @@ namespace Calranex.Unity.Connection
                     
                 }
 
+                // Taken once the parameters are built, so that a failure building them holds no lock.
+                if (!Monitor.TryEnter(_lockCommandObject, 10000))
+                {
+                    Logger.Log("(error) Could not get lock for database access in FillDataTableBlocking", true, true, false, false);
+                    lReturnValue.ErrorDetails = "Timed out waiting for DB lock to free";
+                    lReturnValue.Successful = false;
+                    return lReturnValue;
+                }
                 using (var adapter = new IfxDataAdapter(lcommand))
                 {
                     try
@@ -2200,13 +2207,19 @@ namespace Calranex.Unity.Connection
         public DbFetchResult FillTableBackground(string pQueryString, out DataTable pDataTable)
         {
             CancellationTokenSource lCancellationToken = new CancellationTokenSource();
+            var lToken = lCancellationToken.Token;
 
             try
             {
                 _backgroundDataTable = null;
                 _backgroundTask = Task.Factory.StartNew(() =>
                     {
-                        _backgroundReturnValue = FillDataTableBlocking(pQueryString, out _backgroundDataTable);
+                        DataTable lDataTable;
+                        var lReturnValue = FillDataTableBlocking(pQueryString, out lDataTable);
+                        // A fetch cancelled on the progress screen leaves the fields and the screen to the next one.
+                        if (lToken.IsCancellationRequested) { return; }
+                        _backgroundDataTable = lDataTable;
+                        _backgroundReturnValue = lReturnValue;
 
                         CloseSplash();
                     }, lCancellationToken.Token
@@ -2222,6 +2235,8 @@ namespace Calranex.Unity.Connection
                             lCancellationToken.Cancel();
                         }
                         catch { }
+                        pDataTable = new DataTable();
+                        return new DbFetchResult { Successful = false, ErrorDetails = "Fetch cancelled by user" };
                     }
                 }
             }
@@ -2238,15 +2253,21 @@ namespace Calranex.Unity.Connection
         {
             CancellationTokenSource lCancellationToken = new CancellationTokenSource();
 
+            var lToken = lCancellationToken.Token;
+
             pDataSet = new DataSet();
-            _backgroundDataSet.Clear();
+            if (_backgroundDataSet != null) { _backgroundDataSet.Clear(); }
 
             try
             {
                 _backgroundTask = Task.Factory.StartNew(() =>
                     {
-                        _backgroundReturnValue = FillDataSetSortedColumnNamesBlocking(pTableName, pTableId,
-                            out _backgroundDataSet, false);
+                        DataSet lDataSet;
+                        var lReturnValue = FillDataSetSortedColumnNamesBlocking(pTableName, pTableId,
+                            out lDataSet, false);
+                        if (lToken.IsCancellationRequested) { return; }
+                        _backgroundDataSet = lDataSet;
+                        _backgroundReturnValue = lReturnValue;
 
                         CloseSplash();
                     }, lCancellationToken.Token
@@ -2347,13 +2368,18 @@ namespace Calranex.Unity.Connection
         public DbFetchResult FillDataSetBackground(String pQueryString, out DataSet pDataSet)
         {
             CancellationTokenSource lCancellationToken = new CancellationTokenSource();
+            var lToken = lCancellationToken.Token;
 
             try
             {
                 _backgroundDataSet = null;
                 _backgroundTask = Task.Factory.StartNew(() =>
                     {
-                        _backgroundReturnValue = FillDataSetBlocking(pQueryString, out _backgroundDataSet);
+                        DataSet lDataSet;
+                        var lReturnValue = FillDataSetBlocking(pQueryString, out lDataSet);
+                        if (lToken.IsCancellationRequested) { return; }
+                        _backgroundDataSet = lDataSet;
+                        _backgroundReturnValue = lReturnValue;
 
                         CloseSplash();
                     }, lCancellationToken.Token
@@ -2368,6 +2394,8 @@ namespace Calranex.Unity.Connection
                             lCancellationToken.Cancel();
                         }
                         catch { }
+                        pDataSet = new DataSet();
+                        return new DbFetchResult { Successful = false, ErrorDetails = "Fetch cancelled by user" };
                     }
                 }
             }
