@@ -138,7 +138,9 @@ CREATE TABLE tbl_configuration (fullname text PRIMARY KEY, value text);
 CREATE TABLE tbl_conversation (conversationname text PRIMARY KEY);
 
 -- Views.
-CREATE VIEW vw_location AS SELECT objectid, displayname, isprimary FROM tbl_location;
+CREATE VIEW vw_location AS
+  SELECT l.objectid, l.displayname, l.isprimary, d.dtmfaccessid FROM tbl_location l
+  LEFT JOIN tbl_dtmfaccessid d ON d.parent_locationobjectid = l.objectid AND d.idindex = 0;
 CREATE VIEW vw_partition AS SELECT objectid, name, locationobjectid FROM tbl_partition;
 CREATE VIEW vw_searchspace AS SELECT objectid, name, locationobjectid FROM tbl_searchspace;
 CREATE VIEW vw_searchspacemember AS

@@ -391,7 +391,7 @@ namespace PartitionManager.Tests
             Assert.Empty(ConnectionAdoNetDatabaseFunctions.GetUniqueColumnForTable("vw_directorystatus"));
             Assert.Empty(ConnectionAdoNetDatabaseFunctions.GetUniqueColumnForTable(""));
             Assert.Equal("O''Brien", " O'Brien ".QuerySafe());
-            Assert.Equal("O''Brien", "O''Brien".QuerySafe());
+            Assert.Equal("O''''Brien", "O''Brien".QuerySafe());
             Assert.Equal("50\\%", "50%".QuerySafe());
             Assert.Equal("50\\%", "50\\%".QuerySafe());
             Assert.Equal("", ((string)null).QuerySafe());

@@ -30,11 +30,9 @@ namespace Calranex.Utility
                 return "";
             }
             string tempString = pString.Trim();
-            // Collapsing existing doubled quotes first keeps already-escaped input from doubling
-            // again: "O''Brien" and "O'Brien" both become "O''Brien".
-            tempString = tempString.Replace("''", "'");
+            // Every apostrophe is doubled, so "O''Brien" keeps both of its own: "O''''Brien".
             tempString = tempString.Replace("'", "''");
-            // Same order for percent signs, so "50\%" and "50%" both end as "50\%".
+            // An escaped percent sign is collapsed first, so "50\%" and "50%" both end as "50\%".
             tempString = tempString.Replace("\\%", "%");
             tempString = tempString.Replace("%", "\\%");
             return tempString;

@@ -797,8 +797,8 @@ namespace Calranex.Unity.Connection
                 case IfxType.SmallInt:
                 case IfxType.Integer:
                 case IfxType.BigInt:
-                    int lvalue;
-                    if (!Int32.TryParse(pValue.Trim(), out lvalue))
+                    long lvalue;
+                    if (!Int64.TryParse(pValue.Trim(), out lvalue) || (pIfxType != IfxType.BigInt && (lvalue > Int32.MaxValue || lvalue < Int32.MinValue)))
                     {
                         if (Debugger.IsAttached) { Debugger.Break(); }
                         bool lShow = true;
@@ -1015,6 +1015,7 @@ namespace Calranex.Unity.Connection
                             lRet.ErrorDetails = "(warning) the PIN for the subscriber password matches a previous PIN for this user - " +
                                 "the authentication rules do not allow for this, PIN has not been reset.  Informix return=" + ex.Message;
                             lRet.SQLQuery = GetFullSQLQueryWithParams(pExecuteString, _command);
+                            return lRet;
                         }
                         else
                         {
@@ -2057,6 +2058,8 @@ namespace Calranex.Unity.Connection
             }
             catch (Exception e)
             {
+                lReturnValue.Successful = false;
+                lReturnValue.ErrorDetails = e.ToString();
                 bool lShow = true;Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
             }
             finally
@@ -2106,7 +2109,7 @@ namespace Calranex.Unity.Connection
                     {
                         lReturnValue.ErrorDetails = e.Message;
                         lReturnValue.Successful = false;
-                        lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, _command);
+                        lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, lcommand);
                         bool lShow = true;
                         Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, lShow,
                             lShow, false, false);
@@ -2184,7 +2187,7 @@ namespace Calranex.Unity.Connection
                         {
                             lReturnValue.ErrorDetails = e.Message;
                             lReturnValue.Successful = false;
-                            lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, _command);
+                            lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, lcommand);
                             bool lShow = true; Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
                             return lReturnValue;
                         }
@@ -2498,7 +2501,7 @@ namespace Calranex.Unity.Connection
                     break;
                 case ObjectsTypesWithExtensions.Location:
                     lReturnValue = "[Location] ";
-                    lsql = "SELECT DisplayName, DTMFAccessId FROM vw_Contact WHERE ObjectId=?";
+                    lsql = "SELECT DisplayName, DTMFAccessId FROM vw_Location WHERE ObjectId=?";
                     break;
                 default:
                     Logger.Log("(error) invalid object type passed to GetObjectDescription:"+pObjectType, true, true, false, false);
