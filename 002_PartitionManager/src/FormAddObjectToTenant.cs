@@ -125,8 +125,8 @@ namespace PartitionManager
                     _typeOfObjectToCreate, textBoxDisplayName.Text, textBoxExtension.Text), true, true, false, false,
                     false, false, false);
 
-            // This blocks a second submit while the background work runs. Each completion method
-            // enables the button again.
+            // This blocks a second submit while the background work runs. Each completion method,
+            // or a failed template lookup, enables the button again.
             buttonCreate.Enabled = false;
 
             _splashScreen = new FrmSplashScreen {SplashLabelText = "  Creating..."};
@@ -141,6 +141,8 @@ namespace PartitionManager
                     "Unable to fetch handler template from partition in FormAddHandlerToTenant.cs using PartitionObjectId=" +
                     strPartitionObjectId, true,
                     true, false, false, true, false, false);
+                buttonCreate.Enabled = true;
+                _splashScreen.Dispose();
                 return;
             }
 
@@ -178,6 +180,7 @@ namespace PartitionManager
             // only through Invoke, so it cannot run before this dialog's message loop is pumping.
             // It then closes the splash, and control returns here.
             _splashScreen.ShowDialog(this);
+            _splashScreen.Dispose();
         }
 
         private void AddCallHandler(string pExtension, string pHandlerDisplayName, string pHandlerTemplateObjectId, string pTenantDisplayName)
@@ -272,7 +275,7 @@ namespace PartitionManager
             string strObjectId;
             GlobalItems.ServerDatabaseFunctions.AddInterviewer(strHandlerFullDisplayName, pExtension, pPartitionObjectId, out strObjectId,pRecipientSubscriberObjectId,pRecipientListObjectId);
 
-            CompleteCallHandlerCreation(strObjectId);
+            CompleteInterviewHandlerCreation(strObjectId);
         }
 
         private void CompleteInterviewHandlerCreation(string pNewHandlerObjectId)

@@ -431,7 +431,7 @@ namespace PartitionManager
 
         /// <summary>
         /// Creates a search space and then adds each given partition to it. Passing no partition
-        /// ids gives an empty search space.
+        /// ids gives an empty search space. False comes back when any of it fails.
         /// </summary>
         public bool AddSearchSpace(string pSearchSpaceName, out string pSearchSpaceObjectId, params string[] pPartitionObjectIds)
         {
@@ -443,11 +443,11 @@ namespace PartitionManager
             if (!result.Successful)
             {
                 Logger.Log("(error) in AddSearchSpace:" + result.ToString());
-                // The method returns false only when the search space itself cannot be created.
-                // Once it exists, the out id is set and the method goes on to add members.
+                // Once the search space exists, the out id is set and the method goes on to add members.
                 return false;
             }
             string paramObjectId;
+            bool allPartitionsAdded = true;
             foreach (string id in pPartitionObjectIds)
             {
                 GlobalItems.CurrentConnectionServer.DatabaseFunctions.StartNewCommand("csp_SearchSpaceMemberCreate", true);
@@ -458,13 +458,14 @@ namespace PartitionManager
                 GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pSortOrder", IfxType.Integer, "1");
                 result = GlobalItems.CurrentConnectionServer.DatabaseFunctions.ExecuteProc(out paramObjectId);
                 // A failed member add is logged and the loop moves on to the next partition. The
-                // method still returns true at the end.
+                // method then returns false at the end.
                 if (!result.Successful)
                 {
                     Logger.Log("(error) adding partition to search space in AddSearchSpace:" + result.ToString());
+                    allPartitionsAdded = false;
                 }
             }
-            return true;
+            return allPartitionsAdded;
         }
 
         /// <summary>
