@@ -2255,7 +2255,6 @@ namespace Calranex.Unity.Connection
             out DataSet pDataSet)
         {
             CancellationTokenSource lCancellationToken = new CancellationTokenSource();
-
             var lToken = lCancellationToken.Token;
 
             pDataSet = new DataSet();
