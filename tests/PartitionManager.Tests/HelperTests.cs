@@ -255,7 +255,7 @@ namespace PartitionManager.Tests
         }
 
         [Fact]
-        public void J18_ATakenExtensionIsDescribedAsItsHolder()
+        public async Task J18_ATakenExtensionIsDescribedAsItsHolder()
         {
             var lWorld = ServerWorld.Shared.Value;
             var lPartition = lWorld.Tenant.PartitionObjectId;
@@ -276,7 +276,7 @@ namespace PartitionManager.Tests
             Assert.False(Helper.ExtensionExists("", lPartition, out lDescription));
             Assert.ThrowsAny<Exception>(() => Helper.ExtensionExists(lWorld.UserExtension, null, out lDescription));
             DataTable lTable;
-            Assert.True(Task.Run(() => Helper.FillDataTableBlocking("SELECT 1 AS One", out lTable)).Result.Successful);
+            Assert.True((await Task.Run(() => Helper.FillDataTableBlocking("SELECT 1 AS One", out lTable))).Successful);
             Assert.Equal("NO MATCH FOUND", Helper.GetObjectDescription("missing", ConnectionAdoNetDatabaseFunctions.ObjectsTypesWithExtensions.User));
             Assert.Equal("[Unknown Handler Type]", Helper.GetObjectDescription("missing", ConnectionAdoNetDatabaseFunctions.ObjectsTypesWithExtensions.Handler));
         }
