@@ -55,7 +55,7 @@ namespace Calranex.Unity.Connection
         public ConnectionAdoNetDatabaseFunctions(IfxConnection pIFxConnectionToUse, string pNetAdoLogin, Form pInvokingForm, string pServerName = "")
         {
             _iFxConnection = null;
-            if (pIFxConnectionToUse == null) { bool lShow = true; Logger.Log("Error - Empty IfxConnection object passed into ConnectionAdoNetDatabaseFunctions create", lShow, lShow, false); return; }
+            if (pIFxConnectionToUse == null) { Logger.Log("Error - Empty IfxConnection object passed into ConnectionAdoNetDatabaseFunctions create", true, true, false); return; }
             _iFxConnection = pIFxConnectionToUse;
             InvokingForm = pInvokingForm;
             _netAdoLogin = pNetAdoLogin;
@@ -80,8 +80,7 @@ namespace Calranex.Unity.Connection
 
         private bool CycleDatabaseConnection()
         {
-            bool lShow = true;
-            Logger.Log("(warning) attempting to reconnect via ODBC - connection has been lost", lShow, lShow, false, false);
+            Logger.Log("(warning) attempting to reconnect via ODBC - connection has been lost", true, true, false, false);
             
                 if (_iFxConnection == null) { return false; }
                 try
@@ -91,7 +90,7 @@ namespace Calranex.Unity.Connection
                 }
                 catch (Exception lException)
                 {
-                    Logger.Log("(error) failed to reestablish database connectivity in CycleDatabaseConnection:"+lException, lShow, lShow, false, false);
+                    Logger.Log("(error) failed to reestablish database connectivity in CycleDatabaseConnection:"+lException, true, true, false, false);
                     return false;
                 }
                 return _iFxConnection.State == ConnectionState.Open;
@@ -119,13 +118,11 @@ namespace Calranex.Unity.Connection
             if (String.IsNullOrEmpty(pFullConfigurationItemName)) {
 
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
-                Logger.Log("(error) empty full name value passed into GetConfigurationString on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);
+                Logger.Log("(error) empty full name value passed into GetConfigurationString on ConnectionADONETDatabaseFunctions", true, true, false, false);
                 return "";
             }
 
-            bool lfShowDebug = true;
-            Logger.Log("[debug] GetConfigurationString param pFullConfigurationItemName=" + pFullConfigurationItemName, true, false, lfShowDebug, lfShowDebug);
+            Logger.Log("[debug] GetConfigurationString param pFullConfigurationItemName=" + pFullConfigurationItemName, true, false, true, true);
 
             return GetSingleValueFromQuery("SELECT Value FROM vw_Configuration WHERE FullName=?", false, "", pFullConfigurationItemName);
         }
@@ -139,8 +136,7 @@ namespace Calranex.Unity.Connection
             if (!lResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
-                Logger.Log("(error) failure fetching remote file name in GetRemoteFileName on ConnectionADONETDatabaseFunctions:"+lResult.ErrorDetails, lShow, lShow, false, false);
+                Logger.Log("(error) failure fetching remote file name in GetRemoteFileName on ConnectionADONETDatabaseFunctions:"+lResult.ErrorDetails, true, true, false, false);
                 return "";
             }
 
@@ -161,8 +157,7 @@ namespace Calranex.Unity.Connection
             DateTime ldt;
             if (!DateTime.TryParse(ltimedeletedval, out ldt))
             {
-                bool lShow = true;
-                Logger.Log("(error) converting date in IsStreamFileMarkedDeleted:" + ltimedeletedval, lShow, lShow, false, false);
+                Logger.Log("(error) converting date in IsStreamFileMarkedDeleted:" + ltimedeletedval, true, true, false, false);
                 if (Debugger.IsAttached) { Debugger.Break(); }
                 return false;
             }
@@ -643,9 +638,8 @@ namespace Calranex.Unity.Connection
             var lFetchResult = FillDataReader(lsql, out IfxDataReader lReader, false, lParams.ToArray());
             if (!lFetchResult.Successful)
             {
-                bool lShow = true;
                 Logger.Log("(error) Fetching data in FillComboBoxWithObjects on ConnectionADONETDatabaseFunctions with query=" +
-                    lsql + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                    lsql + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
             }
 
             if (lReader != null && lReader.Read())
@@ -659,10 +653,9 @@ namespace Calranex.Unity.Connection
             }
             else
             {
-                bool lShow = true;
                 Logger.Log(
                     "(error)  No objects found in FillComboBoxWithObjects on ConnectionADONETDatabaseFunctions using query=" + lsql
-                    , lShow, lShow, false, false);
+                    , true, true, false, false);
             }
 
             if (lReader != null) { lReader.Close(); }
@@ -673,8 +666,7 @@ namespace Calranex.Unity.Connection
             if (pComboBox == null)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
-                Logger.Log("(error) NULL reference for ComboBox passed to GetIDFromCurrentComboBoxItem on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);
+                Logger.Log("(error) NULL reference for ComboBox passed to GetIDFromCurrentComboBoxItem on ConnectionADONETDatabaseFunctions", true, true, false, false);
                 return "";
             }
 
@@ -689,8 +681,7 @@ namespace Calranex.Unity.Connection
             var lcurrent = pComboBox.SelectedItem as ConnectionObject;
             if (lcurrent == null)
             {
-                bool lShow = true;
-                Logger.Log("(error) pulling ObjectId from the currently selected item from ComboBox: " + pComboBox.Name + " in GetIDFromCurrentComboBoxItem on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);
+                Logger.Log("(error) pulling ObjectId from the currently selected item from ComboBox: " + pComboBox.Name + " in GetIDFromCurrentComboBoxItem on ConnectionADONETDatabaseFunctions", true, true, false, false);
                 return "";
             }
 
@@ -701,11 +692,11 @@ namespace Calranex.Unity.Connection
         {
             if (pComboBox == null) {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;Logger.Log("(error) NULL reference for ComboBox passed to SetSelectedComboBoxItemById on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false, lShow); return false;
+                Logger.Log("(error) NULL reference for ComboBox passed to SetSelectedComboBoxItemById on ConnectionADONETDatabaseFunctions", true, true, false, false, true); return false;
             }
             if (pComboBox.Items.Count < 1) {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true; Logger.Log("(error) Empty ComboBox passed to SetSelectedComboBoxItemById on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false, lShow);
+                Logger.Log("(error) Empty ComboBox passed to SetSelectedComboBoxItemById on ConnectionADONETDatabaseFunctions", true, true, false, false, true);
                 return false;
             }
 
@@ -728,12 +719,12 @@ namespace Calranex.Unity.Connection
             if (pComboBox == null)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true; Logger.Log("(error) NULL reference for ComboBox passed to GetComboBoxDisplayNameByItemId on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false, lShow); return "";
+                Logger.Log("(error) NULL reference for ComboBox passed to GetComboBoxDisplayNameByItemId on ConnectionADONETDatabaseFunctions", true, true, false, false, true); return "";
             }
             if (pComboBox.Items.Count < 1)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true; Logger.Log("(error) Empty ComboBox passed to GetComboBoxDisplayNameByItemId on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false, lShow);
+                Logger.Log("(error) Empty ComboBox passed to GetComboBoxDisplayNameByItemId on ConnectionADONETDatabaseFunctions", true, true, false, false, true);
                 return "";
             }
 
@@ -754,8 +745,7 @@ namespace Calranex.Unity.Connection
         {
             if (string.IsNullOrEmpty(pProcedureName))
             {
-                bool lShow = true;
-                Logger.Log("(error) empty procedure name passed to StartNewCommand on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);
+                Logger.Log("(error) empty procedure name passed to StartNewCommand on ConnectionADONETDatabaseFunctions", true, true, false, false);
                 return false;
             }
 
@@ -763,8 +753,7 @@ namespace Calranex.Unity.Connection
             {
                 if (!CycleDatabaseConnection())
                 {
-                    bool lShow = true;
-                    Logger.Log("(error) IfxConnection is not active or attached in StartNewCommand on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not active or attached in StartNewCommand on ConnectionADONETDatabaseFunctions", true, true, false, false);
                     return false;
                 }
             }
@@ -787,8 +776,8 @@ namespace Calranex.Unity.Connection
 
         public void AddCommandParam(string pParamName, IfxType pIfxType, string pValue, bool pAddOnlyIfNonZero=false)
         {
-            if (String.IsNullOrEmpty(pParamName)) { bool lShow = true; Logger.Log("(error) empty pParamName passed to AddCommandParam in ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);return; }
-            if (String.IsNullOrEmpty(pValue)) { bool lShow = true; Logger.Log("[debug] empty pValue passed to AddCommandParam in ConnectionADONETDatabaseFunctions", lShow, true, false, lShow); return; }
+            if (String.IsNullOrEmpty(pParamName)) { Logger.Log("(error) empty pParamName passed to AddCommandParam in ConnectionADONETDatabaseFunctions", true, true, false, false);return; }
+            if (String.IsNullOrEmpty(pValue)) { Logger.Log("[debug] empty pValue passed to AddCommandParam in ConnectionADONETDatabaseFunctions", true, true, false, true); return; }
 
             if (string.Compare("NULL", pValue, true) == 0) { _commandString = _commandString + pParamName + "=NULL,"; return; }
 
@@ -801,8 +790,7 @@ namespace Calranex.Unity.Connection
                     if (!Int64.TryParse(pValue.Trim(), out lvalue) || (pIfxType != IfxType.BigInt && (lvalue > Int32.MaxValue || lvalue < Int32.MinValue)))
                     {
                         if (Debugger.IsAttached) { Debugger.Break(); }
-                        bool lShow = true;
-                        Logger.Log("(error) Invalid integer value passed into AddCommandParam - strValue=" + pValue + ", Param name=" + pParamName, lShow, lShow, false, false);
+                        Logger.Log("(error) Invalid integer value passed into AddCommandParam - strValue=" + pValue + ", Param name=" + pParamName, true, true, false, false);
                         break;
                     }
 
@@ -817,8 +805,7 @@ namespace Calranex.Unity.Connection
                     if (!DateTime.TryParse(pValue, out ldate))
                     {
                         if (Debugger.IsAttached) { Debugger.Break(); }
-                        bool lShow = true;
-                        Logger.Log("(error) parsing date value in AddCommandParam string version:" + pValue, lShow, lShow, false, false);
+                        Logger.Log("(error) parsing date value in AddCommandParam string version:" + pValue, true, true, false, false);
                         break;
                     }
                     var lstrDate = string.Format("{0:yyyy-MM-dd HH:mm:ss}", ldate);//convert to string for db
@@ -857,7 +844,7 @@ namespace Calranex.Unity.Connection
         }
         public void AddCommandParam(string pParamName, IfxType pIfxType, int pValue, bool pAddOnlyIfNonZero = false)
         {
-            if (String.IsNullOrEmpty(pParamName)) { bool lShow = true; Logger.Log("(error) empty pParamName passed to AddCommandParam integer type in ConnectionADONETDatabaseFunctions", lShow, lShow, false, false); return; }
+            if (String.IsNullOrEmpty(pParamName)) { Logger.Log("(error) empty pParamName passed to AddCommandParam integer type in ConnectionADONETDatabaseFunctions", true, true, false, false); return; }
 
             if (pAddOnlyIfNonZero & pValue==0)
             {
@@ -868,7 +855,7 @@ namespace Calranex.Unity.Connection
         }
         public void AddCommandParam(string pParamName, IfxType pIfxType, long pValue, int pAddOnlyIfGreaterThanOrEqualTo)
         {
-            if (String.IsNullOrEmpty(pParamName)) { bool lShow = true; Logger.Log("(error) empty pParamName passed to AddCommandParam integer type in ConnectionADONETDatabaseFunctions", lShow, lShow, false, false); return; }
+            if (String.IsNullOrEmpty(pParamName)) { Logger.Log("(error) empty pParamName passed to AddCommandParam integer type in ConnectionADONETDatabaseFunctions", true, true, false, false); return; }
 
             if (pValue < pAddOnlyIfGreaterThanOrEqualTo)
             {
@@ -880,7 +867,7 @@ namespace Calranex.Unity.Connection
 
         public void AddCommandParam(string pParamName, IfxType pIfxType, bool pValue)
         {
-            if (String.IsNullOrEmpty(pParamName)) { bool lShow = true; Logger.Log("(error) empty pParamName passed to AddCommandParam bolean type in ConnectionADONETDatabaseFunctions", lShow, lShow, false, false); return; }
+            if (String.IsNullOrEmpty(pParamName)) { Logger.Log("(error) empty pParamName passed to AddCommandParam bolean type in ConnectionADONETDatabaseFunctions", true, true, false, false); return; }
 
             switch (pIfxType)
             {
@@ -895,12 +882,12 @@ namespace Calranex.Unity.Connection
                     break;
                 default:
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true;Logger.Log("(error) invalid DBType passed to AddcommandParam for boolean value on ConnectionADONetDatabaseFunctions.cs:"+ pIfxType, lShow, lShow, false, false); break;
+                    Logger.Log("(error) invalid DBType passed to AddcommandParam for boolean value on ConnectionADONetDatabaseFunctions.cs:"+ pIfxType, true, true, false, false); break;
             }
         }
         public void AddCommandParam(string pParamName, IfxType pIfxType, long pValue, bool pAddOnlyIfNonZero= false)
         {
-            if (String.IsNullOrEmpty(pParamName)) { bool lShow = true; Logger.Log("(error) empty pParamName passed to AddCommandParam long type in ConnectionADONETDatabaseFunctions", lShow, lShow, false, false); return; }
+            if (String.IsNullOrEmpty(pParamName)) { Logger.Log("(error) empty pParamName passed to AddCommandParam long type in ConnectionADONETDatabaseFunctions", true, true, false, false); return; }
 
             if (pAddOnlyIfNonZero & pValue == 0)
             {
@@ -926,17 +913,17 @@ namespace Calranex.Unity.Connection
                     break;
                 default:
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true;Logger.Log("(error) invalid DBType passed to AddcommandParam for integer value on ConnectionADONetDatabaseFunctions.cs:" + pIfxType, lShow, lShow, false, false); break;
+                    Logger.Log("(error) invalid DBType passed to AddcommandParam for integer value on ConnectionADONetDatabaseFunctions.cs:" + pIfxType, true, true, false, false); break;
             }
         }
         public void AddCommandParam(string pParamName, IfxType pIfxType, DateTime pValue)
         {
-            if (String.IsNullOrEmpty(pParamName)) { bool lShow = true; Logger.Log("(error) empty pParamName passed to AddCommandParam Date type in ConnectionADONETDatabaseFunctions", lShow, lShow, false, false); return; }
+            if (String.IsNullOrEmpty(pParamName)) { Logger.Log("(error) empty pParamName passed to AddCommandParam Date type in ConnectionADONETDatabaseFunctions", true, true, false, false); return; }
 
             if (pIfxType != IfxType.DateTime)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true; Logger.Log("(error) invalid IfxType value passed to AddcommandParam for DateTime value on ConnectionADONetDatabaseFunctions.cs:" + pIfxType, lShow, lShow, false, false);
+                Logger.Log("(error) invalid IfxType value passed to AddcommandParam for DateTime value on ConnectionADONetDatabaseFunctions.cs:" + pIfxType, true, true, false, false);
                 return;
             }
             var lstrDate = string.Format("{0:yyyy-MM-dd HH:mm:ss}", pValue);//convert to string for db
@@ -963,8 +950,7 @@ namespace Calranex.Unity.Connection
             DbFetchResult lRet;
             lRet= new DbFetchResult();
             pObjectIdReturn = "";
-            bool lfShowDebug = true;
-            Logger.Log("[debug] Entering CallStoredProc in ConnectionADONETDatabaseFunctions, pExecuteString=:" + (pExecuteString ?? "").Split('(')[0], true,false,lfShowDebug,lfShowDebug);
+            Logger.Log("[debug] Entering CallStoredProc in ConnectionADONETDatabaseFunctions, pExecuteString=:" + (pExecuteString ?? "").Split('(')[0], true,false,true,true);
 
             lRet.Successful = true;
             lRet.ErrorDetails = "";
@@ -977,7 +963,7 @@ namespace Calranex.Unity.Connection
                     {
                         lRet.ErrorDetails = "ODBC Connection to server is closed.";
                         lRet.Successful = false;
-                        bool lShow = true; Logger.Log("(error) IfxConnection is not open in CallStoredProc", lShow, lShow, false, false);
+                        Logger.Log("(error) IfxConnection is not open in CallStoredProc", true, true, false, false);
                         return lRet;
                     }
                 }
@@ -1023,8 +1009,7 @@ namespace Calranex.Unity.Connection
                             lRet.Successful = false;
                             lRet.ErrorDetails = "CallStoredProc on ConnectionADONETDatabaseFunctions returned error on execute: \n" + ex.Message;
                             lRet.SQLQuery = GetFullSQLQueryWithParams(pExecuteString,_command);
-                            bool lShow = true;
-                            Logger.Log("(error) " + lRet.ErrorDetails, lShow, lShow, false, false);
+                            Logger.Log("(error) " + lRet.ErrorDetails, true, true, false, false);
                             if (lDr != null) { lDr.Close(); }
                             return lRet;
                         }
@@ -1036,8 +1021,7 @@ namespace Calranex.Unity.Connection
                         lRet.Successful = false;
                         lRet.ErrorDetails = "No ObjectID returned in CallStoredProc on ConnectionADONETDatabaseFunctions";
                         lRet.SQLQuery = GetFullSQLQueryWithParams(pExecuteString, _command);
-                        bool lShow = true;
-                        Logger.Log("(error) " + lRet.ErrorDetails, lShow, lShow, false, false);
+                        Logger.Log("(error) " + lRet.ErrorDetails, true, true, false, false);
                         return lRet;
                     }
 
@@ -1070,7 +1054,7 @@ namespace Calranex.Unity.Connection
                             lRet.Successful = false;
                             lRet.ErrorDetails = "(error) in CallStoredProc fetching return value from stored procedure: " + ex.Message;
                             lRet.SQLQuery = GetFullSQLQueryWithParams(pExecuteString, _command);
-                            bool lShow = true; Logger.Log(lRet.ErrorDetails, lShow, lShow, false, false);
+                            Logger.Log(lRet.ErrorDetails, true, true, false, false);
                         }
                     }
                     else
@@ -1084,7 +1068,7 @@ namespace Calranex.Unity.Connection
                     lRet.Successful = false;
                     lRet.ErrorDetails = "(error) in CallStoredProc fetching return value from stored procedure: " + ex.Message;
                     lRet.SQLQuery = GetFullSQLQueryWithParams(pExecuteString, _command);
-                    bool lShow = true; Logger.Log(lRet.ErrorDetails, lShow, lShow, false, false);
+                    Logger.Log(lRet.ErrorDetails, true, true, false, false);
                     if (lDr != null) { lDr.Close(); }
                 }
                 finally
@@ -1105,7 +1089,7 @@ namespace Calranex.Unity.Connection
                 catch (Exception ex)
                 {
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true; Logger.Log("(error) releasing _lockProcBuildObject in CallStoredProc:" + ex, lShow, lShow, false, false);
+                    Logger.Log("(error) releasing _lockProcBuildObject in CallStoredProc:" + ex, true, true, false, false);
                 }
             }
             return lRet;
@@ -1124,7 +1108,7 @@ namespace Calranex.Unity.Connection
                 catch(Exception ex) 
                 {
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true; Logger.Log("(error) releasing _lockProcBuildObject in GetProcString:" + ex, lShow, lShow, false, false);
+                    Logger.Log("(error) releasing _lockProcBuildObject in GetProcString:" + ex, true, true, false, false);
                 }
             
             return _commandString;
@@ -1143,7 +1127,7 @@ namespace Calranex.Unity.Connection
                     {
                         lRet.ErrorDetails = "ODBC connection to server is closed.";
                         lRet.Successful = false;
-                        bool lShow = true; Logger.Log("(error) IfxConnection is not open in CallSToredProc_NoRet", lShow, lShow, false, false);
+                        Logger.Log("(error) IfxConnection is not open in CallSToredProc_NoRet", true, true, false, false);
                         return lRet;
                     }
                 }
@@ -1197,7 +1181,7 @@ namespace Calranex.Unity.Connection
                 catch (Exception ex)
                 {
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true; Logger.Log("(error) releasing _lockProcBuildObject in CallSToredProcnoRet:" + ex, lShow, lShow, false, false);
+                    Logger.Log("(error) releasing _lockProcBuildObject in CallSToredProcnoRet:" + ex, true, true, false, false);
                 }
             }
             return lRet;
@@ -1208,15 +1192,14 @@ namespace Calranex.Unity.Connection
             IfxDataReader lDataReader=null;
             string lReturnValue="";
 
-            bool lfShowDebug = true;
-            Logger.Log(string.Format("[debug] GetSingleValueFromQuery server=[{0}] param pQueryString={1}",_serverName,pQueryString), true, false, lfShowDebug, lfShowDebug);
+            Logger.Log(string.Format("[debug] GetSingleValueFromQuery server=[{0}] param pQueryString={1}",_serverName,pQueryString), true, false, true, true);
 
             if (_iFxConnection == null || _iFxConnection.State != ConnectionState.Open)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); } //need to create connection and retry
                 if (!CycleDatabaseConnection())
                 {
-                    bool lShow = true; Logger.Log("(error) IfxConnection is not open in GetSingleValueFromQuery", lShow, lShow,false,false); return "";
+                    Logger.Log("(error) IfxConnection is not open in GetSingleValueFromQuery", true, true,false,false); return "";
                 }
             }
 
@@ -1241,12 +1224,12 @@ namespace Calranex.Unity.Connection
                 catch (InvalidOperationException e)
                 {
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true; Logger.Log("(error) InvalidOperationException in GetSingleValueFromQuery on ConnectionADONETDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                    Logger.Log("(error) InvalidOperationException in GetSingleValueFromQuery on ConnectionADONETDatabaseFunctions:" + e.Message, true, true, false, false);
                 }
                 catch (Exception e)
                 {
                     if (Debugger.IsAttached) { Debugger.Break(); }
-                    bool lShow = true; Logger.Log("(error) in GetSingleValueFromQuery on ConnectionADONETDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                    Logger.Log("(error) in GetSingleValueFromQuery on ConnectionADONETDatabaseFunctions:" + e.Message, true, true, false, false);
                 }
 
                 if ((lDataReader == null) || (!lDataReader.HasRows) || (!lDataReader.Read()))
@@ -1254,7 +1237,7 @@ namespace Calranex.Unity.Connection
                     if (!pSuppressErrorOnNoData)
                     {
                         if (Debugger.IsAttached) { Debugger.Break(); } //strange
-                        bool lShow = true; Logger.Log("(error) Query returned no rows in GetSingleValueFromQuery on ConnectionADONETDatabaseFunctions:" + pQueryString, lShow, lShow, false, false);
+                        Logger.Log("(error) Query returned no rows in GetSingleValueFromQuery on ConnectionADONETDatabaseFunctions:" + pQueryString, true, true, false, false);
                     }
                     lReturnValue = pNoDataReturnString;
                 }
@@ -1277,15 +1260,14 @@ namespace Calranex.Unity.Connection
 
             if (!lFetchResult.Successful)
             {
-                bool lShow = true;
-                Logger.Log("(error) fetching MailDatabse values from vw_MailboxStoreMap in GetMailstoresList on ConnectionADONETDatabaseFunctions:" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                Logger.Log("(error) fetching MailDatabse values from vw_MailboxStoreMap in GetMailstoresList on ConnectionADONETDatabaseFunctions:" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lDataReader != null) { lDataReader.Close(); }
                 return lReturnValues;
             }
 
             if (!lDataReader.Read())
             {
-                bool lShow = true;Logger.Log("(error) No mailstores found in GetMailstoresList on ConnectionADONETDatabaseFunctions", lShow, lShow, false, false);lDataReader.Close();
+                Logger.Log("(error) No mailstores found in GetMailstoresList on ConnectionADONETDatabaseFunctions", true, true, false, false);lDataReader.Close();
                 return lReturnValues;
             }
 
@@ -1308,14 +1290,14 @@ namespace Calranex.Unity.Connection
                 if (Debugger.IsAttached) { Debugger.Break(); } //try to cycle first
                 if (!CycleDatabaseConnection())
                 {
-                    bool lShow = true; Logger.Log("(error) IfxConnection is not open in GetPrimaryDTMFAccessID", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in GetPrimaryDTMFAccessID", true, true, false, false);
                     return "";
                 }
             }
 
             if (!Monitor.TryEnter(_lockCommandObject, LockWaitTimeMs))
             {
-                bool lShow = true;Logger.Log("(error) Could not get lock to db access in GetPrimaryDtmfAccessId", lShow,lShow,false,false,lShow);
+                Logger.Log("(error) Could not get lock to db access in GetPrimaryDtmfAccessId", true,true,false,false,true);
                 return "";
             }
 
@@ -1335,7 +1317,7 @@ namespace Calranex.Unity.Connection
                 }
                 catch (InvalidOperationException ex)
                 {
-                    bool lShow = true; Logger.Log("(warning) error finding Primary DTMFAccessId using ParentObjectID=" + pParentObjectId + " in GetPRimaryDTMFAccessID on ConnectionADONETDatabaseFunctions:"+ex.Message,lShow,lShow,false,false);
+                    Logger.Log("(warning) error finding Primary DTMFAccessId using ParentObjectID=" + pParentObjectId + " in GetPRimaryDTMFAccessID on ConnectionADONETDatabaseFunctions:"+ex.Message,true,true,false,false);
                 }
                 
                 if ((lDataReader != null) && (lDataReader.Read()))
@@ -1362,14 +1344,14 @@ namespace Calranex.Unity.Connection
                 if (Debugger.IsAttached) { Debugger.Break(); } //why wouldn't the connection be open
                 if (!CycleDatabaseConnection())
                 {
-                    bool lShow = true; Logger.Log("(error) IfxConnection is not open in GetAliasOfObject", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in GetAliasOfObject", true, true, false, false);
                     return "";
                 }
             }
 
             if (!Monitor.TryEnter(_lockCommandObject, LockWaitTimeMs))
             {
-                bool lShow = true;Logger.Log("(error) Could not get lock to db access in GetAliasOfObject", lShow,lShow,false,false,lShow);
+                Logger.Log("(error) Could not get lock to db access in GetAliasOfObject", true,true,false,false,true);
                 return "";
             }
             try
@@ -1388,7 +1370,7 @@ namespace Calranex.Unity.Connection
                 }
                 catch (InvalidOperationException e)
                 {
-                    bool lShow = true; Logger.Log("(error) in GetAliasOfObject in ConnectionADONETDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                    Logger.Log("(error) in GetAliasOfObject in ConnectionADONETDatabaseFunctions:" + e.Message, true, true, false, false);
                 }
                 if ((lDataReader != null) && (lDataReader.Read()))
                 {
@@ -1397,7 +1379,7 @@ namespace Calranex.Unity.Connection
             }
             catch (Exception ex)
             {
-                bool lShow = true; Logger.Log("(error) in GetAliasOfObject in ConnectionADONETDatabaseFunctions:" + ex.Message, lShow, lShow, false, false);
+                Logger.Log("(error) in GetAliasOfObject in ConnectionADONETDatabaseFunctions:" + ex.Message, true, true, false, false);
             }
             finally
             {
@@ -1409,23 +1391,21 @@ namespace Calranex.Unity.Connection
 
         public int GetCount(string pCountQueryString,params object[] pParams)
         {
-            bool lfShowDebug = true;
-            Logger.Log(string.Format("[debug] GetCount server=[{0}] param pCountQueryString={1}", _serverName, pCountQueryString), true, false, lfShowDebug, lfShowDebug);
+            Logger.Log(string.Format("[debug] GetCount server=[{0}] param pCountQueryString={1}", _serverName, pCountQueryString), true, false, true, true);
 
             if (_iFxConnection == null || _iFxConnection.State != ConnectionState.Open)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); } //try to recreate connnection first
                 if (!CycleDatabaseConnection())
                 {
-                    bool lShow = true;
-                    Logger.Log("(error) IfxConnection is not open in GetCount", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in GetCount", true, true, false, false);
                     return 0; 
                 }
             }
 
             if (!Monitor.TryEnter(_lockCommandObject, LockWaitTimeMs))
             {
-                bool lShow = true;Logger.Log("(error) Could not get lock to db access in GetCount", lShow,lShow,false,false);
+                Logger.Log("(error) Could not get lock to db access in GetCount", true,true,false,false);
                 return 0;
             }
 
@@ -1450,22 +1430,19 @@ namespace Calranex.Unity.Connection
 
                 if (!int.TryParse(lCountReturnObject.ToString(), out lRetValue))
                 {
-                    bool lShow = true;
-                    Logger.Log("(warning) could not cast value to int in GetCount on ConnectionADODbDatabaseFunctions:" + lCountReturnObject.ToString(), lShow, lShow, false, false);
+                    Logger.Log("(warning) could not cast value to int in GetCount on ConnectionADODbDatabaseFunctions:" + lCountReturnObject.ToString(), true, true, false, false);
                 }
             }
             catch (InvalidCastException e)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); } //this coluld be legit situation where this return NULL
-                bool lShow = true;
-                Logger.Log("(error) casing value in GetCount on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                Logger.Log("(error) casing value in GetCount on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
                 lRetValue = 0;
             }
             catch (Exception e)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
-                Logger.Log("(error) in GetCount on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                Logger.Log("(error) in GetCount on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
                 lRetValue = 0;
             }
             finally
@@ -1476,23 +1453,21 @@ namespace Calranex.Unity.Connection
         }
         public int ExecuteNonQuery(string pQueryString, params object[] pParams)
         {
-            bool lfShowDebug = true;
-            Logger.Log(string.Format("[debug] ExecuteNonQuery server=[{0}] param pQueryString={1}", _serverName,pQueryString), true, false, lfShowDebug, lfShowDebug);
+            Logger.Log(string.Format("[debug] ExecuteNonQuery server=[{0}] param pQueryString={1}", _serverName,pQueryString), true, false, true, true);
 
             if (_iFxConnection == null || _iFxConnection.State != ConnectionState.Open)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); } //try to recreate connnection first
                 if (!CycleDatabaseConnection())
                 {
-                    bool lShow = true;
-                    Logger.Log("(error) IfxConnection is not open in GetCount", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in GetCount", true, true, false, false);
                     return 0;
                 }
             }
 
             if (!Monitor.TryEnter(_lockCommandObject, LockWaitTimeMs))
             {
-                bool lShow = true; Logger.Log("(error) Could not get lock to db access in GetCount", lShow, lShow, false, false);
+                Logger.Log("(error) Could not get lock to db access in GetCount", true, true, false, false);
                 return 0;
             }
 
@@ -1513,20 +1488,18 @@ namespace Calranex.Unity.Connection
             int lRetValue;
             try
             {
-                lRetValue = (int)_command.ExecuteNonQuery();
+                lRetValue = _command.ExecuteNonQuery();
             }
             catch (InvalidCastException e)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); } //this coluld be legit situation where this return NULL
-                bool lShow = true;
-                Logger.Log("(error) casing value in ExecuteNonQuery on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                Logger.Log("(error) casing value in ExecuteNonQuery on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
                 lRetValue = 0;
             }
             catch (Exception e)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
-                Logger.Log("(error) in ExecuteNonQuery on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                Logger.Log("(error) in ExecuteNonQuery on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
                 lRetValue = 0;
             }
             finally
@@ -1577,7 +1550,7 @@ namespace Calranex.Unity.Connection
             if (!lFetchResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;Logger.Log("(error) in fetching users FindUserByAliasOrExtension in ConnectionADONETDatabaseFunctions with query=" + sqlquery + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                Logger.Log("(error) in fetching users FindUserByAliasOrExtension in ConnectionADONETDatabaseFunctions with query=" + sqlquery + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lReader != null) { lReader.Close(); }
                 return false;
             }
@@ -1639,7 +1612,7 @@ namespace Calranex.Unity.Connection
             if (!lFetchResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;Logger.Log("(error) in fetching handlers in FindHandlerByNameOrExtension in ConnectionADONETDatabaseFunctions with query=" + sqlquery + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                Logger.Log("(error) in fetching handlers in FindHandlerByNameOrExtension in ConnectionADONETDatabaseFunctions with query=" + sqlquery + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lReader != null) { lReader.Close(); }
                 return false;
             }
@@ -1702,9 +1675,8 @@ namespace Calranex.Unity.Connection
             if (!lFetchResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
                 Logger.Log("(error) in fetching handlers in FindInterviewHandlerByNameOrExtension in ConnectionADONETDatabaseFunctions with query=" +
-                    sqlquery + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                    sqlquery + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lReader != null) { lReader.Close(); }
                 return false;
             }
@@ -1767,9 +1739,8 @@ namespace Calranex.Unity.Connection
             if (!lFetchResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
                 Logger.Log("(error) in fetching handlers in FindNameLookupHandlerByNameOrExtension in ConnectionADONETDatabaseFunctions with query=" +
-                sqlquery + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                sqlquery + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lReader != null) { lReader.Close(); }
                 return false;
             }
@@ -1867,9 +1838,8 @@ namespace Calranex.Unity.Connection
             if (!lFetchResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;
                 Logger.Log("(error) in fetching data in FindDistributionListByAliasOrExtension in ConnectionADONETDatabaseFunctions with query=" +
-                    sqlquery + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                    sqlquery + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lReader != null) { lReader.Close(); }
                 return false;
             }
@@ -1944,7 +1914,7 @@ namespace Calranex.Unity.Connection
             if (!lFetchResult.Successful)
             {
                 if (Debugger.IsAttached) { Debugger.Break(); }
-                bool lShow = true;Logger.Log("(error) in fetching users FetchUserInfoByAliasOrExtension in ConnectionADONETDatabaseFunctions with query=" + sqlquery + "\nError=" + lFetchResult.ErrorDetails, lShow, lShow, false, false);
+                Logger.Log("(error) in fetching users FetchUserInfoByAliasOrExtension in ConnectionADONETDatabaseFunctions with query=" + sqlquery + "\nError=" + lFetchResult.ErrorDetails, true, true, false, false);
                 if (lReader != null) { lReader.Close(); }
                 return false;
             }
@@ -1981,8 +1951,7 @@ namespace Calranex.Unity.Connection
         {
             DbFetchResult lReturnValue = new DbFetchResult {Successful = true, ErrorDetails = "", SQLQuery = ""};
 
-            bool lfShowDebug = true;
-            Logger.Log(string.Format("[debug] FillDataReader server=[{0}] param pQueryString={1}", _serverName, pQueryString), true, false, lfShowDebug, lfShowDebug);
+            Logger.Log(string.Format("[debug] FillDataReader server=[{0}] param pQueryString={1}", _serverName, pQueryString), true, false, true, true);
 
             pDataReader = null;
             if (_iFxConnection == null || _iFxConnection.State != ConnectionState.Open)
@@ -1992,7 +1961,7 @@ namespace Calranex.Unity.Connection
                 {
                     lReturnValue.Successful = false;
                     lReturnValue.ErrorDetails = "ODBC Connection to server is closed.";
-                    bool lShow = true; Logger.Log("(error) IfxConnection is not open in FillDataReader", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in FillDataReader", true, true, false, false);
                     return lReturnValue;
                 }
             }
@@ -2036,7 +2005,7 @@ namespace Calranex.Unity.Connection
                     lReturnValue.Successful = false;
                     lReturnValue.ErrorDetails = e.ToString();
                     lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, _command);
-                    bool lShow = true;Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                    Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
                     return lReturnValue;
                 }
 
@@ -2045,7 +2014,7 @@ namespace Calranex.Unity.Connection
                     lReturnValue.Successful = false;
                     lReturnValue.ErrorDetails = "Query returned NULL result set";
                     lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, _command);
-                    bool lShow = true;Logger.Log("(warning) empty data reader created in FillDataReader on ConnectionOBECDatabaseFunctions for query=" + pQueryString, lShow, lShow, false, false);
+                    Logger.Log("(warning) empty data reader created in FillDataReader on ConnectionOBECDatabaseFunctions for query=" + pQueryString, true, true, false, false);
                     return lReturnValue;
                 }
 
@@ -2060,7 +2029,7 @@ namespace Calranex.Unity.Connection
             {
                 lReturnValue.Successful = false;
                 lReturnValue.ErrorDetails = e.ToString();
-                bool lShow = true;Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
             }
             finally
             {
@@ -2073,8 +2042,7 @@ namespace Calranex.Unity.Connection
             DbFetchResult lReturnValue = new DbFetchResult {Successful = true, ErrorDetails = "", SQLQuery = ""};
             pDataSet = new DataSet();
 
-            bool lfShowDebug = true;
-            Logger.Log(string.Format("[debug] FillDataSetBlocking server=[{0}] param pQueryString={1}", _serverName, pQueryString), true, false, lfShowDebug, lfShowDebug);
+            Logger.Log(string.Format("[debug] FillDataSetBlocking server=[{0}] param pQueryString={1}", _serverName, pQueryString), true, false, true, true);
 
             if (_iFxConnection == null || _iFxConnection.State != ConnectionState.Open)
             {
@@ -2083,8 +2051,7 @@ namespace Calranex.Unity.Connection
                 {
                     lReturnValue.ErrorDetails = "ODBC Connection to server is closed.";
                     lReturnValue.Successful = false;
-                    bool lShow = true;
-                    Logger.Log("(error) IfxConnection is not open in FillDataSetBlocking", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in FillDataSetBlocking", true, true, false, false);
                     return lReturnValue;
                 }
             }
@@ -2110,9 +2077,8 @@ namespace Calranex.Unity.Connection
                         lReturnValue.ErrorDetails = e.Message;
                         lReturnValue.Successful = false;
                         lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, lcommand);
-                        bool lShow = true;
-                        Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, lShow,
-                            lShow, false, false);
+                        Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, true,
+                            true, false, false);
                         return lReturnValue;
                     }
                 }
@@ -2133,8 +2099,7 @@ namespace Calranex.Unity.Connection
         {
             DbFetchResult lReturnValue = new DbFetchResult { Successful = true };
             pDataTable = new DataTable();
-            bool lfShowDebug = true;
-            Logger.Log(string.Format("[debug] FillDataTableBlocking server=[{0}] param pQueryString={1}", _serverName, pQueryString), true, false, lfShowDebug, lfShowDebug);
+            Logger.Log(string.Format("[debug] FillDataTableBlocking server=[{0}] param pQueryString={1}", _serverName, pQueryString), true, false, true, true);
 
             if (_iFxConnection == null || _iFxConnection.State != ConnectionState.Open)
             {
@@ -2143,7 +2108,7 @@ namespace Calranex.Unity.Connection
                 {
                     lReturnValue.ErrorDetails = "database Connection to server is closed.";
                     lReturnValue.Successful = false;
-                    bool lShow = true; Logger.Log("(error) IfxConnection is not open in FillDataTableBlocking", lShow, lShow, false, false);
+                    Logger.Log("(error) IfxConnection is not open in FillDataTableBlocking", true, true, false, false);
                     return lReturnValue;
                 }
             }
@@ -2162,7 +2127,7 @@ namespace Calranex.Unity.Connection
                     }
                     else
                     {
-                        lcommand.Parameters.Add("", (string)lParam.ToString());
+                        lcommand.Parameters.Add("", lParam.ToString());
                     }
                     
                 }
@@ -2188,7 +2153,7 @@ namespace Calranex.Unity.Connection
                             lReturnValue.ErrorDetails = e.Message;
                             lReturnValue.Successful = false;
                             lReturnValue.SQLQuery = GetFullSQLQueryWithParams(pQueryString, lcommand);
-                            bool lShow = true; Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, lShow, lShow, false, false);
+                            Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, true, true, false, false);
                             return lReturnValue;
                         }
                     }
@@ -2316,8 +2281,7 @@ namespace Calranex.Unity.Connection
                 lRetVal.Successful = false;
                 lRetVal.ErrorDetails = lResult.ErrorDetails;
                 lRetVal.SQLQuery = lResult.SQLQuery;
-                bool lShow = true;
-                Logger.Log("(error) fetching column names for table:" + pTableName + " in FillDataSetSortedColumnNamesBlocking on ConnectionADONETDatabaseFunctions:" + lRetVal.ErrorDetails, lShow, lShow, false, false, lShow);
+                Logger.Log("(error) fetching column names for table:" + pTableName + " in FillDataSetSortedColumnNamesBlocking on ConnectionADONETDatabaseFunctions:" + lRetVal.ErrorDetails, true, true, false, false, true);
                 return lRetVal;
             }
 
@@ -2338,10 +2302,7 @@ namespace Calranex.Unity.Connection
             {
                 lRetVal.Successful = false;
                 lRetVal.ErrorDetails = "invalid empty query constructed in FillDataSetSortedColumnNamesBlocking for table =" + pTableName;
-                {
-                    bool lShow = true;
-                    Logger.Log("(warning) " + lRetVal.ErrorDetails, lShow, lShow, false, false);
-                }
+                Logger.Log("(warning) " + lRetVal.ErrorDetails, true, true, false, false);
                 return lRetVal;
             }
 
@@ -2361,7 +2322,7 @@ namespace Calranex.Unity.Connection
                 lRetVal.Successful = false;
                 lRetVal.ErrorDetails = lResult.ErrorDetails;
                 lRetVal.SQLQuery = lResult.SQLQuery;
-                bool lShow = true;Logger.Log("(error) fetching table data for: " + pTableName + " in FillDataSetSortedColumnNamesBlocking: " + lResult.ErrorDetails, lShow, lShow, false, false);
+                Logger.Log("(error) fetching table data for: " + pTableName + " in FillDataSetSortedColumnNamesBlocking: " + lResult.ErrorDetails, true, true, false, false);
             }
 
             return lRetVal;
@@ -2430,7 +2391,7 @@ namespace Calranex.Unity.Connection
 
             DataTable lDataTable;
             DbFetchResult lFetchResult = FillDataTableBlocking("SELECT * from vw_DtmfaccessId WHERE DTMFAccessId=? AND PartitionObjectId=?", out lDataTable, false, pDtmfAccessId, pPartitionObjectId);
-            if (!lFetchResult.Successful) { bool lShow = true; Logger.Log("(error) fetching data in CheckForExtensionConflict on ConnectionADONETDatabaseFunctions:" + lFetchResult.ToString(), lShow, lShow, false, false); return false; }
+            if (!lFetchResult.Successful) { Logger.Log("(error) fetching data in CheckForExtensionConflict on ConnectionADONETDatabaseFunctions:" + lFetchResult.ToString(), true, true, false, false); return false; }
 
             if (lDataTable.Rows.Count == 0) { return false; }
 
@@ -2509,9 +2470,9 @@ namespace Calranex.Unity.Connection
 
             DataTable lDataTableDisplayName;
             DbFetchResult lFetchResult = FillDataTableBlocking(lsql, out lDataTableDisplayName, false, pObjectId);
-            if (!lFetchResult.Successful) { bool lShow = true; Logger.Log("(error) fetching data in GetObjectDescription on ConnectionADONETDatabaseFunctions.cs:" + lFetchResult.ToString(), lShow, lShow, false, false); return "(error): "+ lFetchResult.ToString(); }
+            if (!lFetchResult.Successful) { Logger.Log("(error) fetching data in GetObjectDescription on ConnectionADONETDatabaseFunctions.cs:" + lFetchResult.ToString(), true, true, false, false); return "(error): "+ lFetchResult.ToString(); }
 
-            if (lDataTableDisplayName.Rows.Count == 0) { bool lShow = true; Logger.Log("(error) no match found for object in GetObjectDescription on ConnectionADONETDatabaseFunctions with query=" + lFetchResult.SQLQuery, lShow, lShow, false, false); return "NO MATCH FOUND"; }
+            if (lDataTableDisplayName.Rows.Count == 0) { Logger.Log("(error) no match found for object in GetObjectDescription on ConnectionADONETDatabaseFunctions with query=" + lFetchResult.SQLQuery, true, true, false, false); return "NO MATCH FOUND"; }
 
             lReturnValue += lDataTableDisplayName.Rows[0]["DisplayName"];
             if (lDataTableDisplayName.Rows[0]["DTMFAccessID"].ToString().Length > 0) { lReturnValue += " x "+ lDataTableDisplayName.Rows[0]["DTMFAccessId"];}
