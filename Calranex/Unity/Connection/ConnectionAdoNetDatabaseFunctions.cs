@@ -181,14 +181,14 @@ namespace Calranex.Unity.Connection
             if (pExtension.Length < pMinimumDigits) { if (pDisplayErrorReasons) { MessageBox.Show("Extensions must be at least " + pMinimumDigits + " digits in length"); } return false; }
             if (pExtension.Length== 0 && pMinimumDigits==0) { return true; }
 
-            long ldummy;
-            if (!Int64.TryParse(pExtension, out ldummy))
+            long lExtensionNumber;
+            if (!Int64.TryParse(pExtension, out lExtensionNumber))
             {
                 if (pDisplayErrorReasons) { MessageBox.Show("Only numbers are allowed for the extension number"); }
                 return false;
             }
 
-            if (ldummy < 0)
+            if (lExtensionNumber < 0)
             {
                 if (pDisplayErrorReasons) { MessageBox.Show("Only non negative numbers are allowed for the extension number"); }
                 return false;
@@ -619,8 +619,8 @@ namespace Calranex.Unity.Connection
 
             if (pDefaultItemDescription.Length > 0)
             {
-                var l1 = new ConnectionObject(pDefaultItemDescription, "");
-                pComboBox.Items.Add(l1);
+                var lDefaultItem = new ConnectionObject(pDefaultItemDescription, "");
+                pComboBox.Items.Add(lDefaultItem);
             }
 
             string lsql= "SELECT " + pUniqueIdColumnName + " as ObjectID, " + pDisplayStringColumnName +
@@ -646,8 +646,8 @@ namespace Calranex.Unity.Connection
             {
                 do
                 {
-                    var l = new ConnectionObject(lReader["DisplayName"].ToString(), lReader["ObjectID"].ToString());
-                    pComboBox.Items.Add(l);
+                    var lItem = new ConnectionObject(lReader["DisplayName"].ToString(), lReader["ObjectID"].ToString());
+                    pComboBox.Items.Add(lItem);
                 } while (lReader.Read());
                 pComboBox.SelectedIndex = 0;
             }
@@ -827,8 +827,8 @@ namespace Calranex.Unity.Connection
                     break;
                 case IfxType.NVarChar:
                 case IfxType.LVarChar:
-                    string lLEscapedString = pValue.QuerySafe();
-                    _commandString = _commandString + pParamName + "='" + lLEscapedString + "'::lvarchar,";
+                    string lEscapedString = pValue.QuerySafe();
+                    _commandString = _commandString + pParamName + "='" + lEscapedString + "'::lvarchar,";
                     break;
                 default:
                     //very tricky here, if we don't send a parameter we may not be overriding the default value for the
@@ -1210,11 +1210,11 @@ namespace Calranex.Unity.Connection
                 lcommand.Connection = _iFxConnection;
                 lcommand.CommandText = pQueryString;
 
-                foreach (var Obj in pParams)
+                foreach (var lParamValue in pParams)
                 {
-                    IfxParameter Parameter = new IfxParameter("", IfxType.NVarChar);
-                    Parameter.Value = Obj;
-                    lcommand.Parameters.Add(Parameter);
+                    IfxParameter lParameter = new IfxParameter("", IfxType.NVarChar);
+                    lParameter.Value = lParamValue;
+                    lcommand.Parameters.Add(lParameter);
                 }
 
                 try
@@ -1416,11 +1416,11 @@ namespace Calranex.Unity.Connection
             
             _command.CommandText = pCountQueryString;
 
-            foreach (var Obj in pParams)
+            foreach (var lParamValue in pParams)
             {
-                IfxParameter Parameter = new IfxParameter("", IfxType.NVarChar);
-                Parameter.Value = Obj;
-                _command.Parameters.Add(Parameter);
+                IfxParameter lParameter = new IfxParameter("", IfxType.NVarChar);
+                lParameter.Value = lParamValue;
+                _command.Parameters.Add(lParameter);
             }
 
             int lRetValue;
@@ -1478,11 +1478,11 @@ namespace Calranex.Unity.Connection
 
             _command.CommandText = pQueryString;
 
-            foreach (var Obj in pParams)
+            foreach (var lParamValue in pParams)
             {
-                IfxParameter Parameter = new IfxParameter("", IfxType.NVarChar);
-                Parameter.Value = Obj;
-                _command.Parameters.Add(Parameter);
+                IfxParameter lParameter = new IfxParameter("", IfxType.NVarChar);
+                lParameter.Value = lParamValue;
+                _command.Parameters.Add(lParameter);
             }
 
             int lRetValue;
@@ -1981,17 +1981,17 @@ namespace Calranex.Unity.Connection
 
                 _command.CommandText = pQueryString;
 
-                foreach (var Obj in pParams)
+                foreach (var lParamValue in pParams)
                 {
-                    if (Obj is IfxParameter)//if parameter has already been converted, don't try to convert or your won't get to the below ADD
+                    if (lParamValue is IfxParameter)//if parameter has already been converted, don't try to convert or your won't get to the below ADD
                     {
-                        _command.Parameters.Add(Obj);
+                        _command.Parameters.Add(lParamValue);
                     }
                     else
                     {
-                        IfxParameter Parameter = new IfxParameter("", IfxType.NVarChar);
-                        Parameter.Value = Obj;
-                        _command.Parameters.Add(Parameter);
+                        IfxParameter lParameter = new IfxParameter("", IfxType.NVarChar);
+                        lParameter.Value = lParamValue;
+                        _command.Parameters.Add(lParameter);
                     }
                 }
 
@@ -2060,11 +2060,11 @@ namespace Calranex.Unity.Connection
 
             using (var lcommand = new IfxCommand(pQueryString, _iFxConnection))
             {
-                foreach (object Obj in pParams)
+                foreach (object lParamValue in pParams)
                 {
-                    IfxParameter Parameter = new IfxParameter("", IfxType.NVarChar);
-                    Parameter.Value = Obj;
-                    lcommand.Parameters.Add(Parameter);
+                    IfxParameter lParameter = new IfxParameter("", IfxType.NVarChar);
+                    lParameter.Value = lParamValue;
+                    lcommand.Parameters.Add(lParameter);
                 }
                 using (var adapter = new IfxDataAdapter(lcommand))
                 {
@@ -2286,15 +2286,15 @@ namespace Calranex.Unity.Connection
             }
 
             string lsql = "";
-            foreach (DataRow Obj in lColumnNamesDataSet.Tables[0].Rows)//naturally sorted
+            foreach (DataRow lColumnRow in lColumnNamesDataSet.Tables[0].Rows)//naturally sorted
             {
-                if (String.Compare("objectid", Obj[0].ToString(), true) == 0)
+                if (String.Compare("objectid", lColumnRow[0].ToString(), true) == 0)
                 {
                     lsql = "objectid, " + lsql;
                 }
                 else
                 {
-                    lsql += Obj[0] + ", ";
+                    lsql += lColumnRow[0] + ", ";
                 }
             }
 
