@@ -22,7 +22,7 @@ namespace PartitionManager
             this.labelDisplayName = new System.Windows.Forms.Label();
             this.buttonCancel = new System.Windows.Forms.Button();
             this.buttonCreate = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelTenant = new System.Windows.Forms.Label();
             this.comboBoxTenants = new System.Windows.Forms.ComboBox();
             this.checkVoiceEnabled = new System.Windows.Forms.CheckBox();
             this.textBoxAlias = new System.Windows.Forms.TextBox();
@@ -92,14 +92,14 @@ namespace PartitionManager
             this.buttonCreate.Text = "&Create";
             this.buttonCreate.Click += new System.EventHandler(this.buttonCreate_Click);
             // 
-            // label1
+            // labelTenant
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(12, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(141, 13);
-            this.label1.TabIndex = 14;
-            this.label1.Text = "Select tenant to add user to:";
+            this.labelTenant.AutoSize = true;
+            this.labelTenant.Location = new System.Drawing.Point(12, 9);
+            this.labelTenant.Name = "labelTenant";
+            this.labelTenant.Size = new System.Drawing.Size(141, 13);
+            this.labelTenant.TabIndex = 14;
+            this.labelTenant.Text = "Select tenant to add user to:";
             // 
             // comboBoxTenants
             // 
@@ -157,14 +157,14 @@ namespace PartitionManager
             this.Controls.Add(this.labelDisplayName);
             this.Controls.Add(this.buttonCancel);
             this.Controls.Add(this.buttonCreate);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelTenant);
             this.Controls.Add(this.comboBoxTenants);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MinimumSize = new System.Drawing.Size(286, 222);
             this.Name = "FormAddObjectToTenant";
             this.Text = "Add Call Handler to Tenant";
-            this.Load += new System.EventHandler(this.FormAddHandlerToTenant_Load);
-            this.Shown += new System.EventHandler(this.FormAddHandlerToTenant_Shown);
+            this.Load += new System.EventHandler(this.FormAddObjectToTenant_Load);
+            this.Shown += new System.EventHandler(this.FormAddObjectToTenant_Shown);
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -176,7 +176,7 @@ namespace PartitionManager
         private System.Windows.Forms.Label labelDisplayName;
         internal System.Windows.Forms.Button buttonCancel;
         internal System.Windows.Forms.Button buttonCreate;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label labelTenant;
         private System.Windows.Forms.ComboBox comboBoxTenants;
         private System.Windows.Forms.CheckBox checkVoiceEnabled;
         private System.Windows.Forms.TextBox textBoxAlias;

@@ -41,12 +41,12 @@ namespace PartitionManager
             }
         }
 
-        private void FormAddHandlerToTenant_Load(object sender, EventArgs e)
+        private void FormAddObjectToTenant_Load(object sender, EventArgs e)
         {
             TenantDatabaseFunctions.FillInDropDownWithTenants(comboBoxTenants);
         }
 
-        private void FormAddHandlerToTenant_Shown(object sender, EventArgs e)
+        private void FormAddObjectToTenant_Shown(object sender, EventArgs e)
         {
             // Shown fires after Load has filled the combo. With no tenants there is nothing to add
             // to, so the dialog closes as Cancel.
@@ -89,16 +89,16 @@ namespace PartitionManager
 
             var strTenantObjectId = TenantDatabaseFunctions.GetIdFromCurrentComboBoxItem(comboBoxTenants);
 
-            string strTenantAlias;
+            string strMediaSwitchObjectId;
             string strPartitionObjectId;
-            string strExtensionStart;
-            string strExtensionEnd;
-            string strTenantDescription;
+            string strScheduleSetObjectId;
+            string strScheduleObjectId;
+            string strSearchSpaceObjectId;
             string strTenantDisplayName;
 
             // The tenant's partition id and display name drive everything below. The partition
             // scopes extensions and new objects, and the display name prefixes names and aliases.
-            if (!TenantDatabaseFunctions.GetTenantDetails(strTenantObjectId, out strTenantAlias, out strPartitionObjectId, out strExtensionStart,out strExtensionEnd, out strTenantDescription, out strTenantDisplayName))
+            if (!TenantDatabaseFunctions.GetTenantDetails(strTenantObjectId, out strMediaSwitchObjectId, out strPartitionObjectId, out strScheduleSetObjectId,out strScheduleObjectId, out strSearchSpaceObjectId, out strTenantDisplayName))
             {
                 Logger.Log(
                     "Unable to fetch tenant details in FormAddHandlerToTenant using objectID=" + strTenantObjectId, true,
@@ -106,16 +106,16 @@ namespace PartitionManager
                 return;
             }
 
-            string strExisintDisplayName;
+            string strExistingDisplayName;
 
             // Extension uniqueness is checked only inside the tenant's partition. It runs on the
             // UI thread before the progress screen appears, so a conflict returns with the button
             // still enabled.
             if (GlobalItems.CurrentConnectionServer.DatabaseFunctions.ExtensionExists(textBoxExtension.Text,
                                                                                       strPartitionObjectId,
-                                                                                      out strExisintDisplayName))
+                                                                                      out strExistingDisplayName))
             {
-                MessageBox.Show("Extension is not unique for that tenant - conflict with:" + strExisintDisplayName);
+                MessageBox.Show("Extension is not unique for that tenant - conflict with:" + strExistingDisplayName);
                 return;
             }
 
