@@ -56,37 +56,37 @@ namespace PartitionManager
             pScheduleObjectId = "";
             pDisplayName = "";
 
-            bool y = false;
-            OleDbDataReader myData;
+            bool found = false;
+            OleDbDataReader dataReader;
 
             // The id is passed as an OLE DB positional parameter, never spliced into the SQL text.
-            FillDataReader("Select * FROM Tenants WHERE ObjectId=?", out myData, false, pTenantObjectId);
+            FillDataReader("Select * FROM Tenants WHERE ObjectId=?", out dataReader, false, pTenantObjectId);
 
             // FillDataReader leaves the reader null when the connection is not open or the command
             // fails.
-            if (myData == null)
+            if (dataReader == null)
             {
                 return false;
             }
 
             // Only the first matching row is read, and any further rows with the same ObjectId are
             // ignored. A DBNull column becomes "" through ToString.
-            if (myData.Read())
+            if (dataReader.Read())
             {
      
-                pMediaSwitchObjectId = myData["MediaSwitchObjectId"].ToString();
-                pPartitionObjectId = myData["PartitionObjectId"].ToString();
-                pSearchSpaceObjectId = myData["SearchSpaceObjectID"].ToString();
-                pScheduleSetObjectId = myData["ScheduleSetObjectId"].ToString();
-                pScheduleObjectId = myData["ScheduleObjectId"].ToString();
-                pDisplayName = myData["DisplayName"].ToString();
-                y=true;
+                pMediaSwitchObjectId = dataReader["MediaSwitchObjectId"].ToString();
+                pPartitionObjectId = dataReader["PartitionObjectId"].ToString();
+                pSearchSpaceObjectId = dataReader["SearchSpaceObjectID"].ToString();
+                pScheduleSetObjectId = dataReader["ScheduleSetObjectId"].ToString();
+                pScheduleObjectId = dataReader["ScheduleObjectId"].ToString();
+                pDisplayName = dataReader["DisplayName"].ToString();
+                found=true;
             }
 
             // The reader must be disposed before another command runs on the same connection.
-            myData.Dispose();
+            dataReader.Dispose();
 
-            return y;
+            return found;
         }
 
         /// <summary>
@@ -96,28 +96,28 @@ namespace PartitionManager
         public static bool FindTenantByDisplayName(String pDisplayName, out String pTenantObjectId)
         {
             pTenantObjectId = "";
-            bool y = false;
+            bool found = false;
 
             String query = "Select ObjectId from Tenants WHERE DisplayName=?";
 
-            OleDbDataReader myData;
+            OleDbDataReader dataReader;
 
             // A null name is sent as "", which matches only rows whose DisplayName is an empty
             // string and never rows where it is NULL.
-            FillDataReader(query, out myData, false, pDisplayName ?? "");
+            FillDataReader(query, out dataReader, false, pDisplayName ?? "");
 
-            if (myData == null)
+            if (dataReader == null)
             {
                 return false;
             }
 
-            if (myData.Read())
+            if (dataReader.Read())
             {
-                pTenantObjectId = myData[0].ToString();
-                y = true;
+                pTenantObjectId = dataReader[0].ToString();
+                found = true;
             }
-            myData.Dispose();
-            return y;
+            dataReader.Dispose();
+            return found;
 
         }
 
@@ -127,27 +127,27 @@ namespace PartitionManager
         public static bool FindTenantByDomainName(String pDomainName, out String pTenantObjectId)
         {
             pTenantObjectId = "";
-            bool y = false;
+            bool found = false;
 
             String query = "Select ObjectId from Tenants WHERE DomainName=?";
 
-            OleDbDataReader myData;
+            OleDbDataReader dataReader;
 
-            FillDataReader(query, out myData, false, pDomainName ?? "");
+            FillDataReader(query, out dataReader, false, pDomainName ?? "");
 
-            if (myData == null)
+            if (dataReader == null)
             {
                 return false;
             }
 
-            if (myData.Read())
+            if (dataReader.Read())
             {
-                pTenantObjectId = myData[0].ToString();
-                y = true;
+                pTenantObjectId = dataReader[0].ToString();
+                found = true;
             }
 
-            myData.Dispose();
-            return y;
+            dataReader.Dispose();
+            return found;
 
         }
 
@@ -447,8 +447,7 @@ namespace PartitionManager
         {
 
             Int32 result;
-            Guid myGuid = Guid.NewGuid();
-            pTenantObjectId = myGuid.ToString();
+            pTenantObjectId = Guid.NewGuid().ToString();
 
             // The argument order must match the column list. The partition, search-space and
             // media-switch arguments are passed in a different order from the method's own
@@ -499,8 +498,8 @@ namespace PartitionManager
                  false);
 
 
-            String parms = "";
-            String CommandText = "";
+            String parameterMarkers = "";
+            String commandText = "";
 
             if(String.IsNullOrEmpty(pInsertQueryString))
             {
@@ -552,16 +551,16 @@ namespace PartitionManager
                 foreach (Object p in pParams)
                 {
                     dataCommand.Parameters.AddWithValue("", p);
-                    parms += "?,";
+                    parameterMarkers += "?,";
                 }
 
-                parms = parms.TrimEnd(',');
-                CommandText = String.Format("{0} VALUES ({1})", pInsertQueryString, parms);
+                parameterMarkers = parameterMarkers.TrimEnd(',');
+                commandText = String.Format("{0} VALUES ({1})", pInsertQueryString, parameterMarkers);
                 dataCommand.Connection = _dbConnection;
                 dataCommand.CommandType = System.Data.CommandType.Text;
-                dataCommand.CommandText = CommandText;
+                dataCommand.CommandText = commandText;
 
-                OleDbDataReader myData = null;
+                OleDbDataReader dataReader = null;
 
                 try
                 {
@@ -571,21 +570,21 @@ namespace PartitionManager
                     // parameterless identity query.
                     dataCommand.Parameters.Clear();
                     dataCommand.CommandText = "SELECT @@IDENTITY";
-                    myData = dataCommand.ExecuteReader();
+                    dataReader = dataCommand.ExecuteReader();
 
-                    if ((myData != null) && (myData.HasRows))
+                    if ((dataReader != null) && (dataReader.HasRows))
                     {
-                        myData.Read();
+                        dataReader.Read();
                         // GetInt32 throws if the identity is not an Int32, and the catch then
                         // returns 0.
-                        return myData.GetInt32(0);
+                        return dataReader.GetInt32(0);
                     }
 
                 }
                 catch (Exception ex)
                 {
                     Calranex.Utility.Logger.Log(
-                    string.Format("(error) adding row in AddSingleRowToAcessTable on TenantDatabaseFunctions. Query={0}\nError={1}", CommandText, ex.Message),
+                    string.Format("(error) adding row in AddSingleRowToAcessTable on TenantDatabaseFunctions. Query={0}\nError={1}", commandText, ex.Message),
                     true,
                     true,
                     false,
@@ -602,9 +601,9 @@ namespace PartitionManager
                 }
                 finally
                 {
-                    if (myData != null)
+                    if (dataReader != null)
                     {
-                        myData.Dispose();
+                        dataReader.Dispose();
                     }
 
                     // The lock is released and the reader disposed on every path out of the try
@@ -656,11 +655,11 @@ namespace PartitionManager
 
             String query = "SELECT DisplayName, ObjectId FROM Tenants WHERE ConnectionServerName=?";
 
-            OleDbDataReader myData;
+            OleDbDataReader dataReader;
 
             // The combo box keeps its old items if the query fails, because Clear comes only after
             // the check.
-            if (!FillDataReader(query, out myData, false,GlobalItems.CurrentConnectionServer.DatabaseServerName))
+            if (!FillDataReader(query, out dataReader, false,GlobalItems.CurrentConnectionServer.DatabaseServerName))
             {
 
                 Calranex.Utility.Logger.Log(
@@ -680,13 +679,13 @@ namespace PartitionManager
 
             pComboBoxControl.Items.Clear();
 
-            if ((myData != null) && (myData.HasRows))
+            if ((dataReader != null) && (dataReader.HasRows))
             {
 
-                while (myData.Read())
+                while (dataReader.Read())
                 {
-                    TenantObject t = new TenantObject(myData["DisplayName"].ToString(), myData["ObjectID"].ToString());
-                    pComboBoxControl.Items.Add(t);
+                    TenantObject tenant = new TenantObject(dataReader["DisplayName"].ToString(), dataReader["ObjectID"].ToString());
+                    pComboBoxControl.Items.Add(tenant);
 
                 }
                 // Setting SelectedIndex raises SelectedIndexChanged while the reader is still
@@ -694,9 +693,9 @@ namespace PartitionManager
                 pComboBoxControl.SelectedIndex = 0;
             }
 
-            if (myData != null)
+            if (dataReader != null)
             {
-                myData.Dispose();
+                dataReader.Dispose();
             }
 
 
@@ -771,9 +770,9 @@ namespace PartitionManager
 
 
 
-            TenantObject T = pComboBox.SelectedItem as TenantObject;
+            TenantObject tenant = pComboBox.SelectedItem as TenantObject;
 
-            if (T == null)
+            if (tenant == null)
             {
 
 
@@ -789,7 +788,7 @@ namespace PartitionManager
 
                 return "";
             }
-            return T.ObjectId;
+            return tenant.ObjectId;
 
         }
 
