@@ -149,7 +149,7 @@ namespace PartitionManager
 
         //Add user, user template, handler, and handler template
 
-        public bool AddUser(string pUserTemplateObjectId, string pDisplayName, string pAlias, string pPrimaryExension, string pFirstName, string pLastName, string pMailstoreObjectId, out string pSubscriberObjectId)
+        public bool AddUser(string pUserTemplateObjectId, string pDisplayName, string pAlias, string pPrimaryExtension, string pFirstName, string pLastName, string pMailstoreObjectId, out string pSubscriberObjectId)
         {
             Logger.Log("Adding new user:" + pAlias);
             GlobalItems.CurrentConnectionServer.DatabaseFunctions.StartNewCommand("csp_SubscriberCreate", true);
@@ -161,7 +161,7 @@ namespace PartitionManager
             GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pTemplateObjectId", IfxType.Char, pUserTemplateObjectId);
             // The primary extension is sent as the DTMF access id, the digits callers dial to
             // reach this user.
-            GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pDTMFAccessID", IfxType.VarChar, pPrimaryExension);
+            GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pDTMFAccessID", IfxType.VarChar, pPrimaryExtension);
             GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pFirstName", IfxType.VarChar, pFirstName);
             GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pLastName", IfxType.VarChar, pLastName);
             GlobalItems.CurrentConnectionServer.DatabaseFunctions.AddCommandParam("pMailboxStoreObjectId", IfxType.Char, pMailstoreObjectId);
@@ -237,8 +237,8 @@ namespace PartitionManager
 
             // The handler id is read back from the view after creation because
             // csp_SubscriberTemplateCreate returns only the template id.
-            string Query = "Select CallHandlerObjectId FROM vw_SubscriberTemplate WHERE ObjectId=?";
-            string templateHandlerObjectId = GlobalItems.CurrentConnectionServer.DatabaseFunctions.GetSingleValueFromQuery(Query, false, "", pUserTemplateObjectId);
+            string query = "Select CallHandlerObjectId FROM vw_SubscriberTemplate WHERE ObjectId=?";
+            string templateHandlerObjectId = GlobalItems.CurrentConnectionServer.DatabaseFunctions.GetSingleValueFromQuery(query, false, "", pUserTemplateObjectId);
 
             // If no handler id comes back, the method returns false without logging. The template
             // created above is still in the database.
@@ -851,9 +851,9 @@ namespace PartitionManager
             return GlobalItems.CurrentConnectionServer.DatabaseFunctions.GetCount("Select COUNT(*) FROM vw_DistributionList WHERE fn_tolower(alias) = ?", pAlias.ToLower()) > 0;
         }
 
-        public bool UserExists(string pAlais)
+        public bool UserExists(string pAlias)
         {
-            return GlobalItems.CurrentConnectionServer.DatabaseFunctions.GetCount("Select COUNT(*) FROM vw_Subscriber WHERE fn_tolower(Alias) = ?", pAlais.ToLower()) > 0;
+            return GlobalItems.CurrentConnectionServer.DatabaseFunctions.GetCount("Select COUNT(*) FROM vw_Subscriber WHERE fn_tolower(Alias) = ?", pAlias.ToLower()) > 0;
         }
 
         public bool SwitchExists(string pDisplayName)
