@@ -808,7 +808,7 @@ namespace Calranex.Unity.Connection
                         Logger.Log("(error) parsing date value in AddCommandParam string version:" + pValue, true, true, false, false);
                         break;
                     }
-                    var lstrDate = string.Format("{0:yyyy-MM-dd HH:mm:ss}", ldate);//convert to string for db
+                    var lstrDate = ldate.ToString(InformixDateFormatString);//convert to string for db
                     _commandString = _commandString + pParamName + "='" + lstrDate + "'::datetime year to fraction,";
                     break;
                 case IfxType.Boolean:
@@ -926,7 +926,7 @@ namespace Calranex.Unity.Connection
                 Logger.Log("(error) invalid IfxType value passed to AddcommandParam for DateTime value on ConnectionADONetDatabaseFunctions.cs:" + pIfxType, true, true, false, false);
                 return;
             }
-            var lstrDate = string.Format("{0:yyyy-MM-dd HH:mm:ss}", pValue);//convert to string for db
+            var lstrDate = pValue.ToString(InformixDateFormatString);//convert to string for db
             _commandString = _commandString + pParamName + "='" + lstrDate + "'::datetime year to fraction,";
         }
 
